@@ -32,6 +32,7 @@ namespace Jalvonor.Encrypt.Attachment
 		private List<string> _fileNamesListToEncrypt;
 		private string _epostAddress;
 		private bool _showSplash;
+		private readonly ManualResetEvent _splashClosed = new ManualResetEvent(true);
 		private bool _directSend;
 		private string _subject = "";
 
@@ -132,7 +133,7 @@ namespace Jalvonor.Encrypt.Attachment
 					_quiet = true;
 					Program.Log.Debug("Quiet and Force: true");
 				}
-				else if (s.ToLower().Equals("-mt") || s.ToLower().Equals("-mt") || s.ToLower().Equals("mt") ||
+				else if (s.ToLower().Equals("-mt") || s.ToLower().Equals("/mt") || s.ToLower().Equals("mt") ||
 				         s.ToLower().Equals("mt"))
 				{
 					_mapiTest = true;
@@ -736,6 +737,8 @@ namespace Jalvonor.Encrypt.Attachment
 				Program.Log.Debug("Splashscreen soll geschlossen werden");
 			}
 			_showSplash = false;
+			// Mono's drawing is not thread-safe: the next window waits until the splash is closed.
+			_splashClosed.WaitOne();
 		}
 
 		private void ShowSplashScreen()
@@ -743,10 +746,11 @@ namespace Jalvonor.Encrypt.Attachment
 			if (_quiet || _absolutBatchMode) return;
 
 			_showSplash = true;
+			_splashClosed.Reset();
 			Program.Log.Debug("Splashscreen wird angezeigt");
 
 			// The splash runs on a pool thread that pumps its own messages until the flag is
-			// cleared. Hiding only clears the flag, and this thread closes the form.
+			// cleared. Hiding clears the flag and waits until this thread has closed the form.
 			ThreadPool.QueueUserWorkItem(x =>
 				{
 					using (var s = new Splash())
@@ -761,6 +765,7 @@ namespace Jalvonor.Encrypt.Attachment
 						Program.Log.Debug("Splashscreen wird geschlossen");
 						s.Close();
 					}
+					_splashClosed.Set();
 				});
 		}
 

@@ -15,6 +15,7 @@ namespace Jalvonor.Encrypt.Attachment.Tests
 		public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 		public readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 		private readonly StringBuilder _log = new StringBuilder();
+		public string Program = Path.Combine(Root, "src/bin/Debug/net48/Verschluesselung.exe");
 		private Process _process;
 
 		public string Write(string name, string text = "Inhalt")
@@ -24,9 +25,10 @@ namespace Jalvonor.Encrypt.Attachment.Tests
 			return path;
 		}
 
-		public void Start(string program, params string[] args)
+		public void Start(params string[] args)
 		{
-			var info = new ProcessStartInfo("mono", "\"" + program + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+			_log.Clear();
+			var info = new ProcessStartInfo("mono", "\"" + Program + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
 				{
 					WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8
 				};
@@ -36,21 +38,19 @@ namespace Jalvonor.Encrypt.Attachment.Tests
 			_process.BeginOutputReadLine();
 		}
 
-		public void Start(params string[] args)
-		{
-			Start(Path.Combine(Root, "src/bin/Debug/net48/Verschluesselung.exe"), args);
-		}
-
-		// Waits for the window whose title matches the caption, focuses it and does the action,
-		// e.g. "key Return" or "type alice key Return".
+		// Waits for the window whose title matches the caption, focuses it and then does the action
+		// on the focused window, e.g. "key Return" or "type --args 1 alice key Return", if any.
 		public void User(string caption, string action)
 		{
 			Thread.Sleep(500);
-			var xdotool = Process.Start("xdotool", "search --sync --onlyvisible --name \"" + caption + "\" windowfocus --sync " + action);
-			if (!xdotool.WaitForExit(30000))
+			foreach (var command in new[] {"search --sync --onlyvisible --name \"" + caption + "\" windowfocus --sync", "sleep 0.5 " + action})
 			{
-				xdotool.Kill();
-				Assert.Fail("Kein Fenster '" + caption + "':\n" + Finish(1));
+				var xdotool = Process.Start("xdotool", command);
+				if (!xdotool.WaitForExit(30000))
+				{
+					xdotool.Kill();
+					Assert.Fail("Kein Fenster '" + caption + "':\n" + Finish(1));
+				}
 			}
 		}
 
@@ -68,10 +68,10 @@ namespace Jalvonor.Encrypt.Attachment.Tests
 			return Finish();
 		}
 
-		public string Outbox()
+		public string[] Outbox()
 		{
 			var outbox = Path.Combine(Dir, "outbox");
-			return Directory.Exists(outbox) ? string.Concat(Directory.GetFiles(outbox).Select(File.ReadAllText)) : "";
+			return Directory.Exists(outbox) ? Directory.GetFiles(outbox).Select(File.ReadAllText).ToArray() : new string[0];
 		}
 
 		public void Dispose()
