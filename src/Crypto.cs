@@ -293,6 +293,8 @@ namespace Jalvonor.Encrypt.Attachment
 					Program.Log.Info("Es wurde folgender Text übergeben: " + _body);
 				}
 
+				// The splash is closed before the mail program opens its window.
+				HideSplashScreen();
 				int retval;
 				if (_directSend)
 				{
@@ -305,7 +307,6 @@ namespace Jalvonor.Encrypt.Attachment
 					retval = mapi.Send(_subject, _body);
 				}
 
-				HideSplashScreen();
 				var messages = new[]
 					{
 						"Der E-POSTBRIEF wurde zum Versand an die Adresse '{0}' an das E-Mail Programm übergeben!",
