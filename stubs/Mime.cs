@@ -57,7 +57,7 @@ namespace MIME
 			Part.ContentTransferEncoding = ContentEncoding.Base64;
 		}
 
-		public void SetDisposition(string value, string charset)
+		public void SetDisposition(string value, string parameter)
 		{
 			Part.ContentDisposition = ContentDisposition.Parse(value);
 		}
