@@ -568,9 +568,11 @@ namespace Jalvonor.Encrypt.Attachment
 			if ((ch.ChainStatus.Length == 0) && isValid)
 				return true;
 
-			// An untrusted root alone is put to the user for every domain, not just test domains.
+			// An untrusted root alone is put to the user for every domain only when it is one of the
+			// configured certificates; any other root is a certificate error below.
 			// AskYesNoQuestion ignores quiet, so this prompt also appears in batch mode.
-			if ((ch.ChainStatus.Length == 1) && ch.ChainStatus[0].Status.Equals(X509ChainStatusFlags.UntrustedRoot))
+			if ((ch.ChainStatus.Length == 1) && ch.ChainStatus[0].Status.Equals(X509ChainStatusFlags.UntrustedRoot) &&
+			    _additionalCertificates.Any(x => x.SequenceEqual(ch.ChainElements[ch.ChainElements.Count - 1].Certificate.RawData)))
 			{
 				// The last chain element is the root that the chain reached.
 				X509Certificate2 rootCert = ch.ChainElements[ch.ChainElements.Count - 1].Certificate;

@@ -98,12 +98,18 @@ namespace Jalvonor.Encrypt.Attachment.Tests
 		}
 
 		[Fact]
-		public void UntrustedRootGoesOnAfterYes()
+		public void UntrustedRootGoesOnAfterYesOnlyWhenConfigured()
 		{
 			Start("-a", "dave@test.epost.de", Write("a.txt"));
 			User("Kein vertrauensw", "key Return");
 			Finish();
 			Assert.Contains("To: dave@test.epost.de", Assert.Single(Outbox()));
+
+			// frank's certificate is self-signed: its root is none of the configured ones.
+			var log = Run("-a", "frank@epost.de", Write("b.txt"));
+			Assert.Contains("UntrustedRoot", log);
+			Assert.Contains("wird abgebrochen", log);
+			Assert.Single(Outbox());
 		}
 
 		[Fact]
