@@ -393,25 +393,24 @@ namespace Jalvonor.Encrypt.Attachment
 			}
 		}
 
-		private static bool HasValdiDomain(string toBeChecked, string domains)
+		private static bool HasValidDomain(string toBeChecked, string domains)
 		{
 			if (toBeChecked == null)
 				return false;
 			toBeChecked = toBeChecked.ToLower();
 
 			var validDomains = domains.Split(';');
-			var foundValdiDomain = validDomains.Aggregate(false, (current, t) => current || toBeChecked.EndsWith(t));
-			return foundValdiDomain;
+			return validDomains.Aggregate(false, (current, t) => current || toBeChecked.EndsWith(t));
 		}
 
 		private static bool HasValidEPostbriefProdDomain(string toBeChecked)
 		{
-			return HasValdiDomain(toBeChecked, Settings.Default.EPOSTDomains);
+			return HasValidDomain(toBeChecked, Settings.Default.EPOSTDomains);
 		}
 
 		private static bool HasValidEPostbriefTestDomain(string toBeChecked)
 		{
-			return HasValdiDomain(toBeChecked, Settings.Default.EPOSTTestDomains);
+			return HasValidDomain(toBeChecked, Settings.Default.EPOSTTestDomains);
 		}
 
 		private static bool HasValidEPostbriefDomain(string toBeChecked)
