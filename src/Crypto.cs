@@ -495,7 +495,7 @@ namespace Jalvonor.Encrypt.Attachment
 			// The content is encrypted with AES-256-CBC, and the key is wrapped for the
 			// certificate's public key. Only the holder of the matching private key can read it.
 			var ed = gen.Generate(new CmsProcessableByteArray(content), CmsEnvelopedDataGenerator.Aes256Cbc);
-			var ret = ed.GetEncoded();
+			var encryptedContent = ed.GetEncoded();
 
 			var cryptoFileName = CreateCryptoFileName(fi.FullName);
 			//Wenn die Datei bereits vorhanden ist, soll dies der Benutzer entsprechend mitgeteilt werden, sofern nicht force gesetzt ist.
@@ -511,7 +511,7 @@ namespace Jalvonor.Encrypt.Attachment
 				{
 					case DialogResult.Yes:
 						Program.Log.Info("Ja");
-						File.WriteAllBytes(cryptoFileName, ret);
+						File.WriteAllBytes(cryptoFileName, encryptedContent);
 						Program.Log.Debug("Ausgabedatei: " + cryptoFileName);
 						break;
 					case DialogResult.No:
@@ -526,7 +526,7 @@ namespace Jalvonor.Encrypt.Attachment
 			else
 			{
 				//Datei schreiben
-				File.WriteAllBytes(cryptoFileName, ret);
+				File.WriteAllBytes(cryptoFileName, encryptedContent);
 			}
 			return cryptoFileName;
 		}
@@ -636,11 +636,11 @@ namespace Jalvonor.Encrypt.Attachment
 						odbcCommand.Parameters.AddWithValue("@var", ePostBriefAdresse.ToLower());
 						// With no row, ExecuteScalar returns null and ToString throws. The catch
 						// below then leaves result null, which callers treat as no certificate.
-						var query = odbcCommand.ExecuteScalar().ToString();
+						var base64Certificate = odbcCommand.ExecuteScalar().ToString();
 
 						var parser = new X509CertificateParser();
 						// The column must hold the certificate as Base64.
-						result = parser.ReadCertificate(Convert.FromBase64String(query));
+						result = parser.ReadCertificate(Convert.FromBase64String(base64Certificate));
 						if (result != null)
 						{
 							Program.Log.Debug("Zertifikat gefuden: Seriennummer: " + result.SerialNumber);
