@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Jalvonor.Encrypt.Attachment.Tests
 {
-	// One test a job of JOBS.md, each through the built program as a user starts it.
+	// One test a job that the program offers its users, each through the built program as a user
+	// starts it.
 	public class JobTests : ProgramRun
 	{
 		[Fact]
