@@ -567,14 +567,15 @@ namespace Jalvonor.Encrypt.Attachment
 			if ((ch.ChainStatus.Length == 0) && isValid)
 				return true;
 
+			// The last chain element is the root that the chain reached.
+			X509Certificate2 rootCert = ch.ChainElements[ch.ChainElements.Count - 1].Certificate;
+
 			// An untrusted root alone is put to the user for every domain only when it is one of the
 			// configured certificates; any other root is a certificate error below.
 			// AskYesNoQuestion ignores quiet, so this prompt also appears in batch mode.
 			if ((ch.ChainStatus.Length == 1) && ch.ChainStatus[0].Status.Equals(X509ChainStatusFlags.UntrustedRoot) &&
-			    _additionalCertificates.Any(x => x.SequenceEqual(ch.ChainElements[ch.ChainElements.Count - 1].Certificate.RawData)))
+			    _additionalCertificates.Any(x => x.SequenceEqual(rootCert.RawData)))
 			{
-				// The last chain element is the root that the chain reached.
-				X509Certificate2 rootCert = ch.ChainElements[ch.ChainElements.Count - 1].Certificate;
 				var question = new StringBuilder("Das Root-Zertifikat").Append(Environment.NewLine).Append(rootCert.Issuer).Append(Environment.NewLine).Append("mit dem Fingerabdruck")
 					.Append(Environment.NewLine).Append(rootCert.Thumbprint).Append(Environment.NewLine).Append("des öffentlichen Schlüssel des Empfängers wurde nicht in den vertrauenswürdigen Stammzertifikaten gefunden!").Append(Environment.NewLine).Append("Möchten Sie dennoch verschlüsseln und versenden?");
 				return AskYesNoQuestion(question.ToString(), "Kein vertrauenswürdiges Root-Zertifikat");
